@@ -16,7 +16,7 @@ namespace PravCalendar.Controls
 	/// Label with bindable LineSpacing (default 1.0) and TextType; this class only stores the
 	/// values.
 	/// </summary>
-	public class LineSpacingLabel : Label
+	public partial class LineSpacingLabel : Label
 	{
 		// The line spacing for this label's text
 		public static readonly BindableProperty LineSpacingProperty =

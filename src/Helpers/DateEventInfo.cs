@@ -1,5 +1,6 @@
 using System;
 using Telerik.XamarinForms.Input;
+using Xamarin.Forms;
 
 namespace PravCalendar.Helpers
 {
@@ -14,5 +15,6 @@ namespace PravCalendar.Helpers
         public string Title { get; set; }
         public bool IsAllDay { get; set; }
         public bool IsEventAllDay { get; set; }
+        public Color Color { get; set; }
     }
 }

@@ -8,5 +8,7 @@ namespace PravCalendar.Helpers
         public string HolidayDate { get; set; }
         public string Title { get; set; }
         public string FullDate { get; set; }
+        public System.Drawing.Color TextColor { get; set; }
+        public System.Drawing.Color ColorValue { get; set; }
     }
 }

@@ -13,5 +13,6 @@ namespace PravCalendar.Helpers
         public FormattedString TitleFormatted { get; set; }
         public FormattedString TitleContentFormatted { get; set; }
         public FormattedString ContentFormatted { get; set; }
+        public System.Drawing.Color TextColor { get; set; }
     }
 }

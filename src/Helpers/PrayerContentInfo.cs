@@ -10,6 +10,7 @@ namespace PravCalendar.Helpers
         public int Id { get; set; }
         public Style StyleTitle { get; set; }
         public List<PrayerContentItem> lstPrayerContent { get; set; }
+        public System.Drawing.Color TextColor { get; set; }
 
         /// <summary>
         /// MemberwiseClone is shallow, so the clone shares lstPrayerContent and the Style objects.
@@ -30,5 +31,6 @@ namespace PravCalendar.Helpers
         public FormattedString ContentFormatted { get; set; }
         public Style StyleContent { get; set; }
         public int FontSizeContent { get; set; }
+        public Color ColorContent { get; set; }
      }
 }
