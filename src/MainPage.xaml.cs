@@ -696,11 +696,10 @@ namespace PravCalendar
             this._lstMainPosts = AppHelper.GetMainPosts();
             this._dtDimMemoryDay = AppHelper.GetDimitryMemoryDay(this.ctlCalendar.DisplayDate.Year);
 
-            // Note markers are set only when the month has notes.
+            // Note markers: null when the month has no notes, which clears those of a note removed.
+            this.ctlCalendar.AppointmentsSource = bookmarkManager.GetBookmarkDatesByMonth(this._dicBookmarksData, this.ctlCalendar.DisplayDate.Month, this.ctlCalendar.DisplayDate.Year, Device.RuntimePlatform == Device.iOS);
             if (this._dicBookmarksData != null && this._dicBookmarksData.Count > 0)
             {
-                this.ctlCalendar.AppointmentsSource = bookmarkManager.GetBookmarkDatesByMonth(this._dicBookmarksData, this.ctlCalendar.DisplayDate.Month, this.ctlCalendar.DisplayDate.Year, Device.RuntimePlatform == Device.iOS);
-
                 // The iOS markers are drawn as a thin bar at the top of the cell.
                 if (Device.RuntimePlatform == Device.iOS)
                 {

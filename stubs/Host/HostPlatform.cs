@@ -106,7 +106,7 @@ namespace PravCalendar.Host
                 }
             }
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new Store();
 
             public void OpenUriAction(Uri uri) => Output.WriteLine("Open: " + uri);
 
@@ -125,6 +125,29 @@ namespace PravCalendar.Host
                     }
                 }, null), null, interval, interval);
             }
+        }
+
+        /// <summary>
+        /// The app's own storage: a folder under the local application data folder.
+        /// </summary>
+        private class Store : IIsolatedStorageFile
+        {
+            private static string Full(string path) => Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Store", path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
+                Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
         }
 
         private class HostTicker : Ticker

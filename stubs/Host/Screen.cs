@@ -96,7 +96,11 @@ namespace PravCalendar.Host
             return text.ToString();
         }
 
-        private void Do(Action action) => HostPlatform.Loop.Run(() =>
+        /// <summary>
+        /// Runs an action on the main thread as the phone runs a person's input, then raises
+        /// Appearing on the page shown after it.
+        /// </summary>
+        public void Do(Action action) => HostPlatform.Loop.Run(() =>
         {
             action();
             this.ShowCurrentPage();
@@ -112,6 +116,7 @@ namespace PravCalendar.Host
             {
                 this._appearedPage?.SendDisappearing();
                 this._appearedPage = page;
+                ((IVisualElementController)page).IsPlatformEnabled = true;
                 page.SendAppearing();
             }
         }
@@ -159,7 +164,7 @@ namespace PravCalendar.Host
                     this.Add(text, toggle, toggle.IsToggled ? "(switch on)" : "(switch off)", Color.Default, Color.Default);
                     break;
                 case InputView input:
-                    this.Add(text, input, "{" + (string.IsNullOrEmpty(input.Text) ? (input as Entry)?.Placeholder ?? (input as SearchBar)?.Placeholder : input.Text) + "}", Color.Default, Color.Default);
+                    this.Add(text, input, "{" + (string.IsNullOrEmpty(input.Text) ? input.Placeholder : input.Text) + "}", Color.Default, Color.Default);
                     break;
                 case ScrollView scroll when !this._scrolledTo.ContainsKey(scroll):
                     this._scrolledTo[scroll] = null;
@@ -209,7 +214,7 @@ namespace PravCalendar.Host
                 text.Append(Ansi(48, backgroundColor));
             }
 
-            text.Append(caption.Replace("\r\n", "\n").Replace("\n", "\n    "));
+            text.Append(caption.TrimEnd().Replace("\r\n", "\n").Replace("\n", "\n    "));
             text.AppendLine(this.UseColours ? "\u001b[0m" : "");
         }
 

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PravCalendar.Helpers;
+using PravCalendar.Host;
+using Xamarin.Forms;
+using Xunit;
+
+namespace PravCalendar.Tests
+{
+    /// <summary>
+    /// The rules that the pages rest on.
+    /// </summary>
+    public class RuleTests
+    {
+        public RuleTests()
+        {
+            new Phone();
+        }
+
+        [Fact]
+        public void HolidayMarkupSplitsOnDollarWithBoldAndRedParts()
+        {
+            var theme = AppHelper.GetThemeInfo();
+            var spans = AppHelper.GetHolidayContentInfo("!Собор$^Праздник$$просто", theme).Spans;
+
+            Assert.Equal(new[] { "Собор", "Праздник", "просто" }, spans.Select(s => s.Text));
+            Assert.Equal(FontAttributes.Bold, spans[0].FontAttributes);
+            Assert.Equal((Color)theme.TextColor, spans[0].TextColor);
+            Assert.Equal(FontAttributes.Bold, spans[1].FontAttributes);
+            Assert.Equal(Color.FromHex("#e51400"), spans[1].TextColor);
+            Assert.Equal(FontAttributes.None, spans[2].FontAttributes);
+            Assert.Empty(AppHelper.GetHolidayContentInfo(null, theme).Spans);
+        }
+
+        [Fact]
+        public void PrayerMarkupTakesTheFirstCaretBeforeTheAt()
+        {
+            var bold = AppHelper.GetPrayerContentInfo("Молитва^ Отче наш ", Color.Black, 18).Spans;
+            var italic = AppHelper.GetPrayerContentInfo("Глас 1@ Текст ", Color.Black, 18).Spans;
+            var both = AppHelper.GetPrayerContentInfo("а@б^в", Color.Black, 18).Spans;
+
+            Assert.Equal(new[] { "Молитва ", "Отче наш" }, bold.Select(s => s.Text));
+            Assert.Equal(FontAttributes.Bold, bold[0].FontAttributes);
+            Assert.Equal(new[] { "Глас 1", " Текст" }, italic.Select(s => s.Text));
+            Assert.Equal(FontAttributes.Italic, italic[0].FontAttributes);
+            Assert.Equal(new[] { "а@б ", "в" }, both.Select(s => s.Text));
+            Assert.Empty(AppHelper.GetPrayerContentInfo("", Color.Black, 18).Spans);
+        }
+
+        [Fact]
+        public void YearlyNotesShowInEveryYearAndDatedOnesInTheirYearOnly()
+        {
+            var manager = new BookmarkManager();
+            var notes = new Dictionary<string, string> { { "05.04", "каждый год" }, { "06.04.2026", "один раз" } };
+
+            Assert.Equal(new[] { new DateTime(2027, 4, 5) }, manager.GetBookmarkDatesByMonth(notes, 4, 2027, false).Select(d => d.StartDate));
+            Assert.Equal(new[] { new DateTime(2026, 4, 5), new DateTime(2026, 4, 6) }, manager.GetBookmarkDatesByMonth(notes, 4, 2026, false).Select(d => d.StartDate).OrderBy(d => d));
+            Assert.Null(manager.GetBookmarkDatesByMonth(new Dictionary<string, string>(), 4, 2026, false));
+
+            manager.SaveBookmarksData(new Dictionary<string, string> { { "05.04", new string('x', 500) } }, 4);
+            manager.SaveBookmarksData(notes, 4);
+            Assert.Equal(notes, manager.GetBookmarksByMonth(4));
+            Assert.Empty(manager.GetBookmarksByMonth(5));
+        }
+
+        [Fact]
+        public void DimitrySaturdayIsTheFirstSaturdayFromTheFirstOfNovember()
+        {
+            Assert.Equal(new DateTime(2026, 11, 7), AppHelper.GetDimitryMemoryDay(2026));
+            Assert.Equal(new DateTime(2027, 11, 6), AppHelper.GetDimitryMemoryDay(2027));
+            Assert.Equal(new DateTime(2025, 11, 1), AppHelper.GetDimitryMemoryDay(2025));
+        }
+
+        [Fact]
+        public void FontSizeSettingsShareStandardAndMediumAndChurchSlavonicIsLarger()
+        {
+            Assert.Equal(18, AppHelper.GetFontSize(1, false));
+            Assert.Equal(18, AppHelper.GetFontSize(2, false));
+            Assert.Equal(20, AppHelper.GetFontSize(3, false));
+            Assert.Equal(28, AppHelper.GetFontSize(3, true));
+            Assert.Equal(14, AppHelper.GetFontSize(0, false));
+        }
+    }
+}
