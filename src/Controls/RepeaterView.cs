@@ -192,7 +192,7 @@ namespace PravCalendar.Controls
         {
             // SelectedItem is set before any command runs, so SelectedItemCommand receives the
             // tapped item.
-            SelectedItem = ((TapGestureRecognizer)sender).CommandParameter;
+            SelectedItem = ((TappedEventArgs)e).Parameter;
             // Command takes precedence; SelectedItemCommand runs only when Command is absent or
             // refuses CommandParameter.
             if (Command != null && Command.CanExecute(CommandParameter))

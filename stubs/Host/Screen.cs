@@ -175,8 +175,10 @@ namespace PravCalendar.Host
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
             if (element is ScrollView scrollView && this._scrolledTo.TryGetValue(scrollView, out Element target) && target != null)
             {
-                // Scrolled: what lies above the element scrolled to is off the screen.
-                children = children.SelectMany(this.Descendants).SkipWhile(e => e != target).Where(e => e == target || e.Parent == target.Parent);
+                // Scrolled: what lies above the element scrolled to is off the screen, while
+                // that element is still there.
+                List<Element> below = children.SelectMany(this.Descendants).SkipWhile(e => e != target).ToList();
+                children = below.Count > 0 ? below.Where(e => e == target || e.Parent == target.Parent) : children;
             }
 
             foreach (Element child in children.ToList())

@@ -53,12 +53,13 @@ namespace PravCalendar.Tests
         internal static void UseOwnDataFolder() => Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
 
         /// <summary>
-        /// The number of the first shown element whose text holds the given text.
+        /// The number of the shown element with the given text, else of the first that holds it.
         /// </summary>
         public int Find(string text)
         {
             string[] lines = this.Page.Split('\n');
-            string line = lines.FirstOrDefault(l => l.Substring(l.IndexOf(' ') + 1).Contains(text));
+            string line = lines.FirstOrDefault(l => l.Substring(l.IndexOf(' ') + 1) == text)
+                ?? lines.FirstOrDefault(l => l.Substring(l.IndexOf(' ') + 1).Contains(text));
             Assert.True(line != null, "Not shown: " + text + "\n" + string.Join("\n", lines));
             return int.Parse(line.Substring(0, line.IndexOf(' ')));
         }
@@ -91,13 +92,18 @@ namespace PravCalendar.Tests
         }
 
         /// <summary>
-        /// The calendar's 42 day cells, Monday first.
+        /// The shown elements of a kind, in the order shown.
         /// </summary>
-        public List<Label> Cells()
+        public List<T> Shown<T>()
         {
             this.Screen.Render();
-            return this.Screen.Shown.OfType<Label>().Where(l => l.Parent is Frame).ToList();
+            return this.Screen.Shown.OfType<T>().ToList();
         }
+
+        /// <summary>
+        /// The calendar's 42 day cells, Monday first.
+        /// </summary>
+        public List<Label> Cells() => this.Shown<Label>().Where(l => l.Parent is Frame).ToList();
 
         public Label Cell(DateTime date)
         {

@@ -19,6 +19,40 @@ namespace PravCalendar.Tests
         }
 
         [Fact]
+        public void CellColoursPutFeastOverSundayOverMemorialOverFastOverFastFree()
+        {
+            var phone = new Phone().OpenDay(new DateTime(2026, 4, 1));
+            Color red = Color.FromHex("#e51400");
+            Color orange = Color.FromHex("#ff9900");
+            Func<int, int, Color> text = (month, day) => phone.Cell(new DateTime(2026, month, day)).TextColor;
+
+            Assert.Equal(Color.White, text(4, 12));
+            Assert.Equal(red, ((Frame)phone.Cell(new DateTime(2026, 4, 12)).Parent).BackgroundColor);
+            Assert.Equal(red, text(4, 19));
+            Assert.Equal(orange, text(4, 21));
+            Assert.Equal(Color.Blue, text(4, 1));
+            Assert.Equal(Color.Green, text(4, 14));
+            Assert.Equal(Color.Black, text(4, 28));
+
+            phone.Tap("[<]");
+            Assert.Equal(orange, text(3, 7));
+            Assert.Equal(red, text(3, 1));
+            phone.Tap("[<]");
+            Assert.Equal(red, text(2, 22));
+            Assert.Equal(Color.Green, text(2, 17));
+        }
+
+        [Fact]
+        public void LivesOfIds338And339AreReadFromTheHolidaysIcon()
+        {
+            string lives = AppHelper.GetTextContentById(5, 5, "07.04.2026");
+
+            Assert.Equal(lives, AppHelper.GetTextContentById(338, 5, "07.04.2026"));
+            Assert.Equal(lives, AppHelper.GetTextContentById(339, 5, "07.04.2026"));
+            Assert.NotEqual(lives, AppHelper.GetTextContentById(6, 5, "07.04.2026"));
+        }
+
+        [Fact]
         public void HolidayMarkupSplitsOnDollarWithBoldAndRedParts()
         {
             var theme = AppHelper.GetThemeInfo();
