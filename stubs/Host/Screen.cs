@@ -148,7 +148,7 @@ namespace PravCalendar.Host
 
                     break;
                 case Label label:
-                    this.Add(text, label, label.FormattedText?.ToString() ?? label.Text, label.TextColor, label.BackgroundColor);
+                    this.Add(text, label, label.FormattedText?.ToString() ?? label.Text, label.TextColor, label.BackgroundColor != Color.Default ? label.BackgroundColor : (label.Parent as Frame)?.BackgroundColor ?? Color.Default);
                     break;
                 case Button button:
                     string caption = button.Text != null && button.Text.Any(char.IsLetterOrDigit) ? button.Text : names?.GetValueOrDefault(button) ?? button.Text;
