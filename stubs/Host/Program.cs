@@ -15,7 +15,13 @@ namespace PravCalendar.Host
             {
                 Console.WriteLine("== " + title + (message != null ? ": " + message : ""));
                 Console.WriteLine("   buttons: " + string.Join(" | ", buttons));
-                return Console.ReadLine()?.Trim();
+                string answer;
+                while ((answer = Console.ReadLine()?.Trim()) != null && Array.IndexOf(buttons, answer) < 0)
+                {
+                    Console.WriteLine("   type one of the buttons");
+                }
+
+                return answer;
             };
 
             var screen = new Screen(new App());
