@@ -155,7 +155,7 @@ namespace PravCalendar.Host
                     this.Add(text, button, "[" + caption + "]", button.TextColor, button.BackgroundColor);
                     break;
                 case Image image:
-                    this.Add(text, image, "(image " + ((image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri?.ToString()) + ")", Color.Default, Color.Default);
+                    this.Add(text, image, "(image " + (System.IO.Path.GetFileName((image.Source as FileImageSource)?.File) ?? (image.Source as UriImageSource)?.Uri?.ToString()) + ")", Color.Default, Color.Default);
                     break;
                 case Picker picker:
                     this.Add(text, picker, "<" + picker.Title + ": " + picker.SelectedItem + ">", Color.Default, Color.Default);
