@@ -18,12 +18,8 @@ namespace PravCalendar.Host
 
         public Screen(Application app)
         {
-            HostPlatform.Loop.Run(() =>
-            {
-                app.SendStart();
-                this.ShowCurrentPage();
-            });
             this._navigation = (NavigationPage)app.MainPage;
+            this.Do(app.SendStart);
         }
 
         public Page CurrentPage => this._navigation.CurrentPage;
@@ -111,7 +107,7 @@ namespace PravCalendar.Host
         /// </summary>
         private void ShowCurrentPage()
         {
-            Page page = ((NavigationPage)Application.Current.MainPage).CurrentPage;
+            Page page = this.CurrentPage;
             if (page != this._appearedPage)
             {
                 this._appearedPage?.SendDisappearing();
