@@ -1,5 +1,5 @@
 // The phone's stand-in: starts the app and lets a person use it, one command a line:
-// "tap N", "type N text", "back"; alerts take the next line as the chosen button.
+// "tap N", "type N text" ("type N" alone empties it), "back"; alerts take the next line as the chosen button.
 using System;
 using Xamarin.Forms;
 
@@ -38,9 +38,9 @@ namespace PravCalendar.Host
                     {
                         screen.Tap(int.Parse(words[1]));
                     }
-                    else if (words[0] == "type" && words.Length > 2)
+                    else if (words[0] == "type" && words.Length > 1)
                     {
-                        screen.Type(int.Parse(words[1]), words[2]);
+                        screen.Type(int.Parse(words[1]), words.Length > 2 ? words[2] : "");
                     }
                     else if (words[0] == "back")
                     {
