@@ -1,6 +1,7 @@
 using PravCalendar.Helpers;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -101,7 +102,11 @@ namespace PravCalendar
             // this year's dates are offered.
             string path = AppHelper.GetResourceName() + "db." + DateTime.Now.Year + ".xml";
 
-            XDocument xdoc = XDocument.Load(assembly.GetManifestResourceStream(path));
+            XDocument xdoc;
+            using (Stream stream = assembly.GetManifestResourceStream(path))
+            {
+                xdoc = XDocument.Load(stream);
+            }
 
             List<string> lstDates = new List<string>();
 

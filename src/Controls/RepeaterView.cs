@@ -159,17 +159,18 @@ namespace PravCalendar.Controls
 
             View view;
             DataTemplate template = ItemTemplate;
+            DataTemplateSelector selector = null;
 
             if (template is DataTemplateSelector)
             {
-                template = template as DataTemplateSelector;
+                selector = template as DataTemplateSelector;
             }
 
-            // A null ItemsSource throws here once a template is set; an empty one just leaves no
-            // children.
-            foreach (var item in ItemsSource)
+            // A null or empty ItemsSource just leaves no children; a selector picks each item's
+            // template.
+            foreach (var item in ItemsSource ?? new object[0])
             {
-                var content = template.CreateContent();
+                var content = (selector != null ? selector.SelectTemplate(item, this) : template).CreateContent();
                 // A template may yield a ViewCell or a bare View; the cell's View is unwrapped
                 // because a cell cannot be a StackLayout child.
                 view = content is ViewCell cell ? cell.View : content as View;

@@ -43,9 +43,12 @@ namespace PravCalendar.Helpers
         public static Dictionary<DateTime, DayInfo> GetDaysInfo(int y, int m, int d)
         {
             Dictionary<DateTime, DayInfo> d_tmp = null;
-            XDocument xdoc_y = XDocument.Load(
-                typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
-                AppHelper.GetResourceName() + "db." + y.ToString() + ".xml"));
+            XDocument xdoc_y;
+            using (Stream stream = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
+                AppHelper.GetResourceName() + "db." + y.ToString() + ".xml"))
+            {
+                xdoc_y = XDocument.Load(stream);
+            }
 
             // Every attribute read below must exist on each matched event, or .Value throws on a
             // null attribute. Two events on the same date make ToDictionary throw.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PravCalendar.Controls;
 using PravCalendar.Helpers;
 using PravCalendar.Host;
 using Xamarin.Forms;
@@ -96,6 +97,33 @@ namespace PravCalendar.Tests
             manager.SaveBookmarksData(notes, 4);
             Assert.Equal(notes, manager.GetBookmarksByMonth(4));
             Assert.Empty(manager.GetBookmarksByMonth(5));
+        }
+
+        [Fact]
+        public void RepeaterViewTakesEachItemsTemplateAndSurvivesANullSource()
+        {
+            var selector = new ItemSelector
+            {
+                Bold = new DataTemplate(() => new Label { FontAttributes = FontAttributes.Bold }),
+                Plain = new DataTemplate(() => new Label())
+            };
+            var repeater = new RepeaterView { ItemTemplate = selector, ItemsSource = new[] { "^жирный", "простой" } };
+
+            Assert.Equal(new[] { FontAttributes.Bold, FontAttributes.None }, repeater.Children.Select(v => ((Label)v).FontAttributes));
+
+            repeater.ItemsSource = null;
+            Assert.Empty(repeater.Children);
+            repeater.ItemsSource = new[] { "простой" };
+            Assert.Single(repeater.Children);
+        }
+
+        private class ItemSelector : DataTemplateSelector
+        {
+            public DataTemplate Bold { get; set; }
+
+            public DataTemplate Plain { get; set; }
+
+            protected override DataTemplate OnSelectTemplate(object item, BindableObject container) => ((string)item).StartsWith("^") ? Bold : Plain;
         }
 
         [Fact]
