@@ -102,19 +102,19 @@ namespace PravCalendar.Helpers
         {
             if (AllHolidays == null)
             {
-                SharpSerializer xmlserializer = new SharpSerializer(binary: true);
-                Stream xdoc_y = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
+                SharpSerializer serializer = new SharpSerializer(binary: true);
+                Stream stream = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
                 AppHelper.GetResourceName() + "db.holidays.dat");
-                AllHolidays = (Dictionary<int, List<string>>)xmlserializer.Deserialize(xdoc_y);
+                AllHolidays = (Dictionary<int, List<string>>)serializer.Deserialize(stream);
             }
         }
 
         public static Dictionary<int, string> GetSearchData()
         {
-            SharpSerializer xmlserializer = new SharpSerializer(binary: true);
-            Stream xdoc_y = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
+            SharpSerializer serializer = new SharpSerializer(binary: true);
+            Stream stream = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
             AppHelper.GetResourceName() + "db.holidays_search.dat");
-            return (Dictionary<int, string>)xmlserializer.Deserialize(xdoc_y);
+            return (Dictionary<int, string>)serializer.Deserialize(stream);
         }
 
         /// <summary>
@@ -264,8 +264,8 @@ namespace PravCalendar.Helpers
 
         public static Dictionary<string, DateTime> GetMemoryDatesByYear(int year)
         {
-            // Keys come from GetSystemNameByTitle2; each matched event must map to a distinct key,
-            // or ToDictionary throws on the duplicate.
+            // Keys come from GetMemorySystemNameByTitle; each matched event must map to a distinct
+            // key, or ToDictionary throws on the duplicate.
             Dictionary<string, DateTime> dicMemoryDates = (from p in XDocument.Load(
                 typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
                 AppHelper.GetResourceName() + "db." + year.ToString() + ".xml")).Descendants("event")
@@ -279,7 +279,7 @@ namespace PravCalendar.Helpers
                             Convert.ToInt32(p.Attribute("d").Value)),
                         Title = (p.Attribute("content").Value.Contains("Великий пост. Суббота Родительская.")) ? ("Суббота Родительская." + p.Attribute("title").Value) : 
                                 p.Attribute("title").Value
-                    }).ToDictionary(o => GetSystemNameByTitle2(o.Title), o => o.PostDate);
+                    }).ToDictionary(o => GetMemorySystemNameByTitle(o.Title), o => o.PostDate);
             // Memory7 is computed rather than read from the year file, so it is added after the
             // query; a query row already keyed "Memory7" would make Add throw.
             var dimitryDay = GetDimitryMemoryDay(year);
@@ -289,7 +289,7 @@ namespace PravCalendar.Helpers
 
         public static Dictionary<string, DateTime> GetSedmByYear(int year)
         {
-            // Titles are mapped to keys by GetSystemNameByTitle3. Two matching events with the
+            // Titles are mapped to keys by GetSedmSystemNameByTitle. Two matching events with the
             // same key, or any unmapped title (key ""), make ToDictionary throw on the duplicate
             // key.
             Dictionary<string, DateTime> dicSedms = (from p in XDocument.Load(
@@ -305,7 +305,7 @@ namespace PravCalendar.Helpers
                             Convert.ToInt32(p.Attribute("d").Value)),
                         Title = (p.Attribute("content").Value.Contains("Масленица, сплошная седмица")) ? "Масленица, сплошная седмица" : 
                                 p.Attribute("title").Value
-                    }).ToDictionary(o => GetSystemNameByTitle3(o.Title), o => o.PostDate);
+                    }).ToDictionary(o => GetSedmSystemNameByTitle(o.Title), o => o.PostDate);
             // The "End" keys depend on all four "Begin" keys being produced by the query above; if
             // a year file lacks one of those events, the indexer throws KeyNotFoundException.
             dicSedms.Add("Sedm1End", dicSedms["Sedm1Begin"].AddDays(6));
@@ -377,7 +377,7 @@ namespace PravCalendar.Helpers
         /// The Lenten checks need both the "Суббота Родительская." prefix added by
         /// GetMemoryDatesByYear and the week text from the title.
         /// </summary>
-        private static string GetSystemNameByTitle2(string title)
+        private static string GetMemorySystemNameByTitle(string title)
         {
             if (title.Contains("Вселенская родительская"))
                 return "Memory1";
@@ -394,7 +394,7 @@ namespace PravCalendar.Helpers
             else return "";
         }
 
-        private static string GetSystemNameByTitle3(string title)
+        private static string GetSedmSystemNameByTitle(string title)
         {
             if (title.Contains("Неделя о мытаре и фарисее"))
                 return "Sedm1Begin";
@@ -410,36 +410,36 @@ namespace PravCalendar.Helpers
         public static string GetTextContentById(int id, int origid, string date)
         {
             // Ids 338 and 339 are read from the text file of origid instead of their own.
-            int _Id = (id == 338 || id == 339) ? origid : id;
+            int fileId = (id == 338 || id == 339) ? origid : id;
 
             string addFile = "";
             // The first five characters of date are compared in "dd.MM" form, so date must be at
             // least five characters long or Substring throws. A match adds "_1", picking a
             // separate text file for that id on that day.
-            if (_Id == 242 && date.Substring(0, 5) == "17.09")
+            if (fileId == 242 && date.Substring(0, 5) == "17.09")
                 addFile = "_1";
-            if (_Id == 143 && date.Substring(0, 5) == "28.05")
+            if (fileId == 143 && date.Substring(0, 5) == "28.05")
                 addFile = "_1";
-            if (_Id == 188 && date.Substring(0, 5) == "18.07")
+            if (fileId == 188 && date.Substring(0, 5) == "18.07")
                 addFile = "_1";
-            if (_Id == 237 && date.Substring(0, 5) == "12.09")
+            if (fileId == 237 && date.Substring(0, 5) == "12.09")
                 addFile = "_1";
-            if (_Id == 118 && date.Substring(0, 5) == "30.04")
+            if (fileId == 118 && date.Substring(0, 5) == "30.04")
                 addFile = "_1";
-            if (_Id == 141 && date.Substring(0, 5) == "20.09")
+            if (fileId == 141 && date.Substring(0, 5) == "20.09")
                 addFile = "_1";
-            if (_Id == 160 && date.Substring(0, 5) == "02.10")
+            if (fileId == 160 && date.Substring(0, 5) == "02.10")
                 addFile = "_1";
-            if (_Id == 21 && date.Substring(0, 5) == "25.10")
+            if (fileId == 21 && date.Substring(0, 5) == "25.10")
                 addFile = "_1";
-            if (_Id == 139 && date.Substring(0, 5) == "22.05")
+            if (fileId == 139 && date.Substring(0, 5) == "22.05")
                 addFile = "_1";
 
             // The resource name is prefix + "txt." + id + optional "_1" + ".txt". A missing
             // resource yields a null stream, and StreamReader throws on it.
             StreamReader reader = new StreamReader(
                         typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
-                     AppHelper.GetResourceName() +    "txt." + _Id.ToString() + addFile + ".txt"), System.Text.Encoding.UTF8);
+                     AppHelper.GetResourceName() +    "txt." + fileId.ToString() + addFile + ".txt"), System.Text.Encoding.UTF8);
             string text = reader.ReadToEnd();
             reader.Close();
             return text;
@@ -447,10 +447,10 @@ namespace PravCalendar.Helpers
 
         public static Dictionary<string, string> GetTextReadings(string s)
         {
-            SharpSerializer xmlserializer = new SharpSerializer(binary: true);
-            Stream xdoc_y = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
+            SharpSerializer serializer = new SharpSerializer(binary: true);
+            Stream stream = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
             AppHelper.GetResourceName() + "db3." + s + ".dat");
-            return (Dictionary<string, string>)xmlserializer.Deserialize(xdoc_y);
+            return (Dictionary<string, string>)serializer.Deserialize(stream);
         }
 
         /// <summary>
@@ -468,10 +468,10 @@ namespace PravCalendar.Helpers
 
         public static Dictionary<string, string> GetTextTropars(string s)
         {
-            SharpSerializer xmlserializer = new SharpSerializer(binary: true);
-            Stream xdoc_y = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
+            SharpSerializer serializer = new SharpSerializer(binary: true);
+            Stream stream = typeof(MainPage).GetTypeInfo().Assembly.GetManifestResourceStream(
             AppHelper.GetResourceName() + "db5." + s + ".dat");
-            return (Dictionary<string, string>)xmlserializer.Deserialize(xdoc_y);
+            return (Dictionary<string, string>)serializer.Deserialize(stream);
         }
 
         #region AkafistsPsalms
@@ -630,7 +630,7 @@ namespace PravCalendar.Helpers
         {
             FormattedString fmtString = new FormattedString();
             Color clrRed = Color.FromHex("#e51400");
-            Color clrbWhite = objTheme.TextColor;
+            Color clrText = objTheme.TextColor;
             if (value != null)
             {
                 string[] s = value.ToString().Split(new string[] { "$" }, StringSplitOptions.RemoveEmptyEntries);
@@ -642,7 +642,7 @@ namespace PravCalendar.Helpers
                         { 
                             Text = str.Substring(1), 
                             FontAttributes = FontAttributes.Bold,
-                            ForegroundColor = clrbWhite,
+                            ForegroundColor = clrText,
                             FontSize = 14
                         });
                     }
@@ -661,7 +661,7 @@ namespace PravCalendar.Helpers
                             fmtString.Spans.Add(new Span 
                             { 
                                 Text = str,
-                                ForegroundColor = clrbWhite,
+                                ForegroundColor = clrText,
                                 FontSize = 14
                             });
                 }
