@@ -81,7 +81,7 @@ namespace PravCalendar
             scDateType.SelectedIndex = wdMode - 1;
 
             int isSendNotify = CrossSettings.Current.GetValueOrDefault("SendNotifies", 1);
-            tglNotify.IsToggled = isSendNotify == 1 ? true : false;
+            tglNotify.IsToggled = isSendNotify == 1;
 
             scTheme.ItemsSource = new string[] { "Светлая", "Темная", "Сепия" };
             int iTheme = CrossSettings.Current.GetValueOrDefault("CurrentTheme", 1);

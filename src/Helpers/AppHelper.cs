@@ -69,7 +69,7 @@ namespace PravCalendar.Helpers
                              searchfield = ev.Attribute("searchfield").Value,
                              titlegreat = ev.Attribute("titlegreat").Value
                          }).ToDictionary(o => o.dt, o => new DayInfo(
-                         o.dt_string, o.dtold_string, Convert.ToInt32(o.holiday), (o.flag == "1") ? true : false,
+                         o.dt_string, o.dtold_string, Convert.ToInt32(o.holiday), o.flag == "1",
                          (o.icon == "") ? 0 : Convert.ToInt32(o.icon), o.title, o.content, o.searchfield, o.titlegreat));
             }
             else
@@ -89,7 +89,7 @@ namespace PravCalendar.Helpers
                              searchfield = ev.Attribute("searchfield").Value,
                              titlegreat = ev.Attribute("titlegreat").Value
                          }).ToDictionary(o => o.dt, o => new DayInfo(
-                         o.dt_string, o.dtold_string, Convert.ToInt32(o.holiday), (o.flag == "1") ? true : false,
+                         o.dt_string, o.dtold_string, Convert.ToInt32(o.holiday), o.flag == "1",
                          (o.icon == "") ? 0 : Convert.ToInt32(o.icon), o.title, o.content, o.searchfield, o.titlegreat));
             }
             return d_tmp;
@@ -282,8 +282,7 @@ namespace PravCalendar.Helpers
                     }).ToDictionary(o => GetMemorySystemNameByTitle(o.Title), o => o.PostDate);
             // Memory7 is computed rather than read from the year file, so it is added after the
             // query; a query row already keyed "Memory7" would make Add throw.
-            var dimitryDay = GetDimitryMemoryDay(year);
-            dicMemoryDates.Add("Memory7", dimitryDay);
+            dicMemoryDates.Add("Memory7", GetDimitryMemoryDay(year));
             return dicMemoryDates;
         }
 
@@ -485,7 +484,7 @@ namespace PravCalendar.Helpers
                     {
                         Title = i.Attribute("title").Value,
                         Id = Convert.ToInt32(i.Attribute("file").Value),
-                        IsCS = (i.Attribute("cs").Value == "1") ? true : false,
+                        IsCS = i.Attribute("cs").Value == "1",
                         TextColor = objTheme.TextColor
                     }).ToList();
         }
@@ -504,7 +503,7 @@ namespace PravCalendar.Helpers
                     {
                         Title = i.Attribute("title").Value,
                         Id = Convert.ToInt32(i.Attribute("file").Value),
-                        IsCS = (i.Attribute("cs").Value == "1") ? true : false
+                        IsCS = i.Attribute("cs").Value == "1"
                     }).ToList()[0];
         }
 
@@ -527,7 +526,7 @@ namespace PravCalendar.Helpers
                     {
                         Title = i.Attribute("title").Value,
                         Id = Convert.ToInt32(i.Attribute("file").Value),
-                        IsCS = (i.Attribute("cs").Value == "1") ? true : false,
+                        IsCS = i.Attribute("cs").Value == "1",
                         TextColor = objTheme.TextColor
                     }).ToList();
         }
@@ -545,7 +544,7 @@ namespace PravCalendar.Helpers
                     {
                         Title = i.Attribute("title").Value,
                         Id = Convert.ToInt32(i.Attribute("file").Value),
-                        IsCS = (i.Attribute("cs").Value == "1") ? true : false
+                        IsCS = i.Attribute("cs").Value == "1"
                     }).ToList()[0];
         }
 
@@ -633,7 +632,7 @@ namespace PravCalendar.Helpers
             Color clrText = objTheme.TextColor;
             if (value != null)
             {
-                string[] s = value.ToString().Split(new string[] { "$" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] s = value.Split(new string[] { "$" }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string str in s)
                 {
                     if (str.StartsWith("!"))
@@ -681,21 +680,19 @@ namespace PravCalendar.Helpers
 
             if (value != null && value != "")
             {
-                string sText = value;
-
-                if (sText.IndexOf("^") != -1)
+                if (value.IndexOf("^") != -1)
                 {
-                    fmtString.Spans.Add(new Span { Text = sText.Substring(0, sText.IndexOf("^")).ToString() + " ", FontAttributes = FontAttributes.Bold, ForegroundColor = clrText, FontSize = fntSize });
-                    fmtString.Spans.Add(new Span { Text = sText.Substring(sText.IndexOf("^") + 1).Trim(), ForegroundColor = clrText, FontSize = fntSize });
+                    fmtString.Spans.Add(new Span { Text = value.Substring(0, value.IndexOf("^")) + " ", FontAttributes = FontAttributes.Bold, ForegroundColor = clrText, FontSize = fntSize });
+                    fmtString.Spans.Add(new Span { Text = value.Substring(value.IndexOf("^") + 1).Trim(), ForegroundColor = clrText, FontSize = fntSize });
                 }
-                else if (sText.IndexOf("@") != -1)
+                else if (value.IndexOf("@") != -1)
                 {
-                    fmtString.Spans.Add(new Span { Text = sText.Substring(0, sText.IndexOf("@")).ToString(), FontAttributes = FontAttributes.Italic, ForegroundColor = clrText, FontSize = fntSize });
-                    fmtString.Spans.Add(new Span { Text = sText.Substring(sText.IndexOf("@") + 1).TrimEnd(), ForegroundColor = clrText, FontSize = fntSize });
+                    fmtString.Spans.Add(new Span { Text = value.Substring(0, value.IndexOf("@")), FontAttributes = FontAttributes.Italic, ForegroundColor = clrText, FontSize = fntSize });
+                    fmtString.Spans.Add(new Span { Text = value.Substring(value.IndexOf("@") + 1).TrimEnd(), ForegroundColor = clrText, FontSize = fntSize });
                 }
                 else
                 {
-                    fmtString.Spans.Add(new Span { Text = sText.Trim(), ForegroundColor = clrText, FontSize = fntSize });
+                    fmtString.Spans.Add(new Span { Text = value.Trim(), ForegroundColor = clrText, FontSize = fntSize });
                 }
             }
 
@@ -749,68 +746,68 @@ namespace PravCalendar.Helpers
             objTheme.Id = cht;
             if (cht == (int)(GlobalConstants.AppThemes.Dark))
             {
-                objTheme.MainBackgroundColor = (System.Drawing.Color)Color.FromHex("#121212");
-                objTheme.MainTextColor = (System.Drawing.Color)Color.White;
-                objTheme.OtherMonthBackgroundColor = (System.Drawing.Color)Color.FromHex("#272727");
-                objTheme.OtherMonthTextColor = (System.Drawing.Color)Color.WhiteSmoke;
+                objTheme.MainBackgroundColor = Color.FromHex("#121212");
+                objTheme.MainTextColor = Color.White;
+                objTheme.OtherMonthBackgroundColor = Color.FromHex("#272727");
+                objTheme.OtherMonthTextColor = Color.WhiteSmoke;
 
-                objTheme.GridLinesColor = (System.Drawing.Color)Color.White;
-                objTheme.PostColor = (System.Drawing.Color)Color.FromHex("#84C9FB");
+                objTheme.GridLinesColor = Color.White;
+                objTheme.PostColor = Color.FromHex("#84C9FB");
 
-                objTheme.TextColor = (System.Drawing.Color)Color.White;
-                objTheme.NotesTextColor = (System.Drawing.Color)Color.FromHex("#84C9FB");
-                objTheme.EditorNotesTextColor = (System.Drawing.Color)Color.FromHex("#84C9FB");
+                objTheme.TextColor = Color.White;
+                objTheme.NotesTextColor = Color.FromHex("#84C9FB");
+                objTheme.EditorNotesTextColor = Color.FromHex("#84C9FB");
 
-                objTheme.DrawerBackgroundColor = (System.Drawing.Color)Color.FromHex("#18242B");
-                objTheme.DrawerTextColor = (System.Drawing.Color)Color.White;
-                objTheme.SelectedItemColor = (System.Drawing.Color)Color.FromHex("#272727");
+                objTheme.DrawerBackgroundColor = Color.FromHex("#18242B");
+                objTheme.DrawerTextColor = Color.White;
+                objTheme.SelectedItemColor = Color.FromHex("#272727");
 
-                objTheme.ThumbColor = (System.Drawing.Color)Color.FromHex("#272727");
-                objTheme.TabColor = (System.Drawing.Color)Color.FromHex("#84C9FB");
+                objTheme.ThumbColor = Color.FromHex("#272727");
+                objTheme.TabColor = Color.FromHex("#84C9FB");
             }
             else
                 if (cht == (int)(GlobalConstants.AppThemes.Light))
                 {
-                    objTheme.MainBackgroundColor = (System.Drawing.Color)Color.White;
-                    objTheme.MainTextColor = (System.Drawing.Color)Color.Black;
-                    objTheme.OtherMonthBackgroundColor = (System.Drawing.Color)Color.WhiteSmoke;
-                    objTheme.OtherMonthTextColor = (System.Drawing.Color)Color.FromHex("#919191");
+                    objTheme.MainBackgroundColor = Color.White;
+                    objTheme.MainTextColor = Color.Black;
+                    objTheme.OtherMonthBackgroundColor = Color.WhiteSmoke;
+                    objTheme.OtherMonthTextColor = Color.FromHex("#919191");
 
-                    objTheme.GridLinesColor = (System.Drawing.Color)Color.Default;
-                    objTheme.PostColor = (System.Drawing.Color)Color.Blue;
+                    objTheme.GridLinesColor = Color.Default;
+                    objTheme.PostColor = Color.Blue;
 
-                    objTheme.TextColor = (System.Drawing.Color)Color.FromHex("#4A4E52");
-                    objTheme.NotesTextColor = (System.Drawing.Color)Color.FromHex("#555F61");
-                    objTheme.EditorNotesTextColor = (System.Drawing.Color)Color.FromHex("#4A4E52");
+                    objTheme.TextColor = Color.FromHex("#4A4E52");
+                    objTheme.NotesTextColor = Color.FromHex("#555F61");
+                    objTheme.EditorNotesTextColor = Color.FromHex("#4A4E52");
 
-                    objTheme.DrawerBackgroundColor = (System.Drawing.Color)Color.White;
-                    objTheme.DrawerTextColor = (System.Drawing.Color)Color.FromHex("#161616");
-                    objTheme.SelectedItemColor = (System.Drawing.Color)Color.FromHex("#E5EDF3");
+                    objTheme.DrawerBackgroundColor = Color.White;
+                    objTheme.DrawerTextColor = Color.FromHex("#161616");
+                    objTheme.SelectedItemColor = Color.FromHex("#E5EDF3");
 
-                    objTheme.ThumbColor = (System.Drawing.Color)Color.FromHex("#BFBFBF");
-                    objTheme.TabColor = (System.Drawing.Color)Color.FromHex("#00727B");
+                    objTheme.ThumbColor = Color.FromHex("#BFBFBF");
+                    objTheme.TabColor = Color.FromHex("#00727B");
                 }
             else
                     if (cht == (int)(GlobalConstants.AppThemes.Brown))
                     {
-                        objTheme.MainBackgroundColor = (System.Drawing.Color)Color.FromHex("#C8C0AD");
-                        objTheme.MainTextColor = (System.Drawing.Color)Color.Black;
-                        objTheme.OtherMonthBackgroundColor = (System.Drawing.Color)Color.LightGray;
-                        objTheme.OtherMonthTextColor = (System.Drawing.Color)Color.FromHex("#919191");
+                        objTheme.MainBackgroundColor = Color.FromHex("#C8C0AD");
+                        objTheme.MainTextColor = Color.Black;
+                        objTheme.OtherMonthBackgroundColor = Color.LightGray;
+                        objTheme.OtherMonthTextColor = Color.FromHex("#919191");
 
-                        objTheme.GridLinesColor = (System.Drawing.Color)Color.FromHex("#00727B");
-                        objTheme.PostColor = (System.Drawing.Color)Color.Blue;
+                        objTheme.GridLinesColor = Color.FromHex("#00727B");
+                        objTheme.PostColor = Color.Blue;
 
-                        objTheme.TextColor = (System.Drawing.Color)Color.Black;
-                        objTheme.NotesTextColor = (System.Drawing.Color)Color.FromHex("#181714");
-                        objTheme.EditorNotesTextColor = (System.Drawing.Color)Color.FromHex("#181714");
+                        objTheme.TextColor = Color.Black;
+                        objTheme.NotesTextColor = Color.FromHex("#181714");
+                        objTheme.EditorNotesTextColor = Color.FromHex("#181714");
 
-                        objTheme.DrawerBackgroundColor = (System.Drawing.Color)Color.FromHex("#F4ECD8");
-                        objTheme.DrawerTextColor = (System.Drawing.Color)Color.FromHex("#161616");
-                        objTheme.SelectedItemColor = (System.Drawing.Color)Color.FromHex("#E5EDF3");
+                        objTheme.DrawerBackgroundColor = Color.FromHex("#F4ECD8");
+                        objTheme.DrawerTextColor = Color.FromHex("#161616");
+                        objTheme.SelectedItemColor = Color.FromHex("#E5EDF3");
 
-                        objTheme.ThumbColor = (System.Drawing.Color)Color.FromHex("#BFBFBF");
-                        objTheme.TabColor = (System.Drawing.Color)Color.FromHex("#00727B");
+                        objTheme.ThumbColor = Color.FromHex("#BFBFBF");
+                        objTheme.TabColor = Color.FromHex("#00727B");
                     }
             return objTheme;
         }
