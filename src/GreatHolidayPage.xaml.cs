@@ -50,7 +50,7 @@ namespace PravCalendar
             AddHoliday(lstHolidays, "Успенский пост", new DateTime(year, 8, 14), new DateTime(year, 8, 27), _objTheme.PostColor);
             AddHoliday(lstHolidays, "Рождественский пост", new DateTime(year, 11, 28), new DateTime(year + 1, 1, 6), _objTheme.PostColor);
 
-            Color clrMemory = _objTheme.Id == 3 ? Color.FromHex("#FF7802") : (Color)cvt.ConvertFromInvariantString("#ff9900");
+            Color clrMemory = _objTheme.Id == (int)GlobalConstants.AppThemes.Brown ? Color.FromHex("#FF7802") : (Color)cvt.ConvertFromInvariantString("#ff9900");
             Dictionary<string, DateTime> dicMemory = AppHelper.GetMemoryDatesByYear(year);
             string[] memoryTitles =
             {

@@ -22,7 +22,7 @@ namespace PravCalendar
             grdPage.BackgroundColor = _objTheme.MainBackgroundColor;
             ctlIconsList.SelectedItemStyle.BackgroundColor = _objTheme.SelectedItemColor;
             // These colours are set only on iOS.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 txtSearch.BackgroundColor = Color.FromHex("#00727B");
                 txtSearch.TextColor = Color.Black;

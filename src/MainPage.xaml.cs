@@ -460,7 +460,7 @@ namespace PravCalendar
                     // rule below.
                     if (item.Content.Contains("Святки, поста нет") || item.Content.ToLower().Contains("сплошная седмица"))
                     {
-                        if ((int)dateCell.Date.DayOfWeek != 0)
+                        if (dateCell.Date.DayOfWeek != DayOfWeek.Sunday)
                         {
                             result.TextColor = Color.Green;
                             result.BackgroundColor = this._objTheme.MainBackgroundColor;
@@ -489,8 +489,8 @@ namespace PravCalendar
                         item.Title.Contains("Троицкая родительская суббота") ||
                         dateCell.Date == this._dtDimMemoryDay)
                     {
-                        // Theme 3 uses a different orange from the other themes.
-                        result.TextColor = this._objTheme.Id == 3 ?
+                        // The sepia theme uses a different orange from the other themes.
+                        result.TextColor = this._objTheme.Id == (int)GlobalConstants.AppThemes.Brown ?
                                         Color.FromHex("#FF7802") : (Color)cvt.ConvertFromInvariantString("#ff9900");
                         result.BackgroundColor = this._objTheme.MainBackgroundColor;
                         isStyleSet = true;
@@ -498,7 +498,7 @@ namespace PravCalendar
 
                     // Sunday runs after the fast and memorial rules, so a Sunday that falls in a
                     // fast or on a memorial day is still shown red.
-                    if ((int)dateCell.Date.DayOfWeek == 0)
+                    if (dateCell.Date.DayOfWeek == DayOfWeek.Sunday)
                     {
                         result.TextColor = (Color)cvt.ConvertFromInvariantString("#e51400");
                         result.BackgroundColor = this._objTheme.MainBackgroundColor;
@@ -534,8 +534,8 @@ namespace PravCalendar
 
         /// <summary>
         /// This is the iOS version of the same precedence. It differs in three ways: it loads its
-        /// own month data on demand, theme 1 leaves the background unset, and it never returns
-        /// null.
+        /// own month data on demand, the light theme leaves the background unset, and it never
+        /// returns null.
         /// </summary>
         private Telerik.XamarinForms.Input.CalendarCellStyle EvaluateCellStyleIOS(Telerik.XamarinForms.Input.CalendarCell cell)
         {
@@ -557,11 +557,11 @@ namespace PravCalendar
 
                 if (item.Content.Contains("Святки, поста нет") || item.Content.ToLower().Contains("сплошная седмица"))
                 {
-                    if ((int)dateCell.Date.DayOfWeek != 0)
+                    if (dateCell.Date.DayOfWeek != DayOfWeek.Sunday)
                     {
-                        // With theme 1 the background is left unset in every rule, so the native
-                        // cell background and selection stay visible.
-                        if (this._objTheme.Id != 1)
+                        // With the light theme the background is left unset in every rule, so the
+                        // native cell background and selection stay visible.
+                        if (this._objTheme.Id != (int)GlobalConstants.AppThemes.Light)
                         {
                             result.BackgroundColor = this._objTheme.MainBackgroundColor;
                         }
@@ -575,7 +575,7 @@ namespace PravCalendar
                 {
                     if (item.Content.StartsWith(mpItem.Key))
                     {
-                        if (this._objTheme.Id != 1)
+                        if (this._objTheme.Id != (int)GlobalConstants.AppThemes.Light)
                         {
                             result.BackgroundColor = this._objTheme.MainBackgroundColor;
                         }
@@ -592,19 +592,19 @@ namespace PravCalendar
                     item.Title.Contains("Троицкая родительская суббота") ||
                     dateCell.Date == this._dtDimMemoryDay)
                 {
-                    if (this._objTheme.Id != 1)
+                    if (this._objTheme.Id != (int)GlobalConstants.AppThemes.Light)
                     {
                         result.BackgroundColor = this._objTheme.MainBackgroundColor;
                     }
 
-                    result.TextColor = this._objTheme.Id == 3 ?
+                    result.TextColor = this._objTheme.Id == (int)GlobalConstants.AppThemes.Brown ?
                                     Color.FromHex("#FF7802") : (Color)cvt.ConvertFromInvariantString("#ff9900");
                     isStyleSet = true;
                 }
 
-                if ((int)dateCell.Date.DayOfWeek == 0)
+                if (dateCell.Date.DayOfWeek == DayOfWeek.Sunday)
                 {
-                    if (this._objTheme.Id != 1)
+                    if (this._objTheme.Id != (int)GlobalConstants.AppThemes.Light)
                     {
                         result.BackgroundColor = this._objTheme.MainBackgroundColor;
                     }
@@ -619,7 +619,7 @@ namespace PravCalendar
                     result.BackgroundColor = (Color)cvt.ConvertFromInvariantString("#e51400");
                     isStyleSet = true;
                 }
-                else if (dateCell.IsSelected && this._objTheme.Id == 1)
+                else if (dateCell.IsSelected && this._objTheme.Id == (int)GlobalConstants.AppThemes.Light)
                 {
                     result.BackgroundColor = Color.Transparent;
                     isStyleSet = true;
@@ -630,8 +630,8 @@ namespace PravCalendar
                     return result;
                 }
 
-                // With theme 1 an unmatched day falls through to an empty style.
-                if (this._objTheme.Id != 1)
+                // With the light theme an unmatched day falls through to an empty style.
+                if (this._objTheme.Id != (int)GlobalConstants.AppThemes.Light)
                 {
                     return new Telerik.XamarinForms.Input.CalendarCellStyle()
                     {

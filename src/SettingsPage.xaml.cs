@@ -84,7 +84,7 @@ namespace PravCalendar
             tglNotify.IsToggled = isSendNotify == 1;
 
             scTheme.ItemsSource = new string[] { "Светлая", "Темная", "Сепия" };
-            int iTheme = CrossSettings.Current.GetValueOrDefault("CurrentTheme", 1);
+            int iTheme = CrossSettings.Current.GetValueOrDefault("CurrentTheme", (int)GlobalConstants.AppThemes.Light);
 
             scTheme.SelectedIndex = iTheme - 1;
         }
@@ -112,15 +112,15 @@ namespace PravCalendar
                 // to 2.
                 if (scTheme.SelectedIndex == 0)
                 {
-                    CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 1, null);
+                    CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Standard, null);
                 }
                 if (scTheme.SelectedIndex == 1)
                 {
-                    CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 3, null);
+                    CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Black, null);
                 }
                 if (scTheme.SelectedIndex == 2)
                 {
-                    CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 2, null);
+                    CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.White, null);
                 }
 
                 // Theme info is reread only after both keys are saved, so the new colors reflect

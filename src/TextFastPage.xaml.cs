@@ -70,7 +70,7 @@ namespace PravCalendar
         {
             string content = "";
             string sectionPrefix = "";
-            bool isIOS = Device.RuntimePlatform == "iOS";
+            bool isIOS = Device.RuntimePlatform == Device.iOS;
 
             lstFilterContent = new ObservableCollection<PrayerContentInfo>();
 
@@ -88,21 +88,21 @@ namespace PravCalendar
 
             // Background setting: 1 light (default), 2 sepia, 3 dark; any other value keeps the
             // current background.
-            int backgroundTheme = CrossSettings.Current.GetValueOrDefault("TextBackgroundTheme", 1);
-            if (backgroundTheme == 1)
+            int backgroundTheme = CrossSettings.Current.GetValueOrDefault("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Standard);
+            if (backgroundTheme == (int)GlobalConstants.TextBackgroundThemes.Standard)
             {
                 ctlContentList.BackgroundColor = (Color)Application.Current.Resources["LightBackgroundColor"];
             }
-            else if (backgroundTheme == 2)
+            else if (backgroundTheme == (int)GlobalConstants.TextBackgroundThemes.White)
             {
                 ctlContentList.BackgroundColor = (Color)Application.Current.Resources["PaperBackgroundColor"];
             }
-            else if (backgroundTheme == 3)
+            else if (backgroundTheme == (int)GlobalConstants.TextBackgroundThemes.Black)
             {
                 ctlContentList.BackgroundColor = Color.FromHex("#121212");
             }
 
-            int fontSizeTheme = CrossSettings.Current.GetValueOrDefault("TextFontSizeTheme", 2);
+            int fontSizeTheme = CrossSettings.Current.GetValueOrDefault("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Medium);
             Color textColor = AppHelper.GetTextColor(backgroundTheme);
             int fontSize = AppHelper.GetFontSize(fontSizeTheme, _isCS);
             Style csBodyStyle = (Style)Application.Current.Resources["CSBodyLabelStyle"];
@@ -258,17 +258,17 @@ namespace PravCalendar
 
             if (choice == "Светлый")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 1);
+                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Standard);
                 isChanged = true;
             }
             else if (choice == "Сепия")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 2);
+                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.White);
                 isChanged = true;
             }
             else if (choice == "Темный")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 3);
+                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Black);
                 isChanged = true;
             }
 
@@ -288,17 +288,17 @@ namespace PravCalendar
 
             if (choice == "Стандартный")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", 1);
+                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Normal);
                 isChanged = true;
             }
             else if (choice == "Средний")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", 2);
+                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Medium);
                 isChanged = true;
             }
             else if (choice == "Крупный")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", 3);
+                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Large);
                 isChanged = true;
             }
 
@@ -321,7 +321,7 @@ namespace PravCalendar
             {
                 var selectedInfo = (PrayerContentInfo)e.Item;
 
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     // iOS jumps by rebuilding a list that starts at the chosen section, not by
                     // scrolling; a clone keeps the old list's item out of the new build.

@@ -134,23 +134,23 @@ namespace PravCalendar
             int theme = 0;
             int fonttheme = 0;
 
-            theme = CrossSettings.Current.GetValueOrDefault("TextBackgroundTheme", 1);
+            theme = CrossSettings.Current.GetValueOrDefault("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Standard);
             // Theme 1 is light, 2 is sepia and 3 is dark. Any other stored value leaves the
             // current background unchanged. These values match the ones Brightness_Tapped writes.
-            if (theme == 1)
+            if (theme == (int)GlobalConstants.TextBackgroundThemes.Standard)
             {
                 ctlScrollViewer.BackgroundColor = (Color)Application.Current.Resources["LightBackgroundColor"];
             }
-            else if (theme == 2)
+            else if (theme == (int)GlobalConstants.TextBackgroundThemes.White)
             {
                 ctlScrollViewer.BackgroundColor = (Color)Application.Current.Resources["PaperBackgroundColor"];
             }
-            else if (theme == 3)
+            else if (theme == (int)GlobalConstants.TextBackgroundThemes.Black)
             {
                 ctlScrollViewer.BackgroundColor = Color.FromHex("#121212");
             }
 
-            fonttheme = CrossSettings.Current.GetValueOrDefault("TextFontSizeTheme", 2);
+            fonttheme = CrossSettings.Current.GetValueOrDefault("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Medium);
 
             ColorTypeConverter _objConverter = new ColorTypeConverter();
 
@@ -392,17 +392,17 @@ namespace PravCalendar
             var result = await DisplayActionSheet("Размер шрифта", "Закрыть", null, new string[] { "Стандартный", "Средний", "Крупный" });
             if (result == "Стандартный")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", 1);
+                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Normal);
                 isIn = true;
             }
             else if (result == "Средний")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", 2);
+                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Medium);
                 isIn = true;
             }
             else if (result == "Крупный")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", 3);
+                CrossSettings.Current.AddOrUpdateValue("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Large);
                 isIn = true;
             }
 
@@ -411,7 +411,7 @@ namespace PravCalendar
                 // The size is saved first and then applied to labels and spans already shown, so
                 // the text doesn't have to be rebuilt. The chosen size also depends on the
                 // Slavonic flag.
-                int fonttheme = AppHelper.GetFontSize(CrossSettings.Current.GetValueOrDefault("TextFontSizeTheme", 2), _isCS);
+                int fonttheme = AppHelper.GetFontSize(CrossSettings.Current.GetValueOrDefault("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Medium), _isCS);
 
                 foreach (View v in ctlPanel.Children)
                 {
@@ -444,21 +444,21 @@ namespace PravCalendar
 
             if (result == "Светлый")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 1);
+                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Standard);
                 isIn = true;
 
                 ctlScrollViewer.BackgroundColor = (Color)Application.Current.Resources["LightBackgroundColor"];
             }
             else if (result == "Сепия")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 2);
+                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.White);
                 isIn = true;
 
                 ctlScrollViewer.BackgroundColor = (Color)Application.Current.Resources["PaperBackgroundColor"];
             }
             else if (result == "Темный")
             {
-                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", 3);
+                CrossSettings.Current.AddOrUpdateValue("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Black);
                 isIn = true;
 
                 ctlScrollViewer.BackgroundColor = Color.FromHex("#121212");
@@ -468,7 +468,7 @@ namespace PravCalendar
             {
                 // The text color comes from the newly saved background theme, so text stays
                 // readable on a dark background.
-                Color clrText = AppHelper.GetTextColor(CrossSettings.Current.GetValueOrDefault("TextBackgroundTheme", 1));
+                Color clrText = AppHelper.GetTextColor(CrossSettings.Current.GetValueOrDefault("TextBackgroundTheme", (int)GlobalConstants.TextBackgroundThemes.Standard));
 
                 foreach (View v in ctlPanel.Children)
                 {
