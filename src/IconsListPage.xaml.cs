@@ -45,7 +45,7 @@ namespace PravCalendar
             ctlIconsList.ItemsSource = lstIcons;
         }
 
-        public void FilterPerson(string filter)
+        public void FilterIcons(string filter)
         {
             try
             {
@@ -75,11 +75,11 @@ namespace PravCalendar
             {
                 // NewTextValue is null when the search box is cleared, so null is mapped to an
                 // empty filter, which shows the whole list.
-                FilterPerson(e.NewTextValue.ToLower());
+                FilterIcons(e.NewTextValue.ToLower());
             }
             else
             {
-                FilterPerson("");
+                FilterIcons("");
             }
         }
 

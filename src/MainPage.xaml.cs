@@ -20,7 +20,7 @@ namespace PravCalendar
 
         private Dictionary<DateTime, DayInfo> _dicColorizedMonthData = null;
 
-        private Dictionary<string, string> _lstMainPosts = null;
+        private Dictionary<string, string> _dicMainPosts = null;
 
         private Dictionary<string, string> _dicBookmarksData = null;
 
@@ -470,7 +470,7 @@ namespace PravCalendar
 
                     // The post key has to be a prefix of the day's content. The first matching key
                     // wins and the loop stops.
-                    foreach (var mpItem in this._lstMainPosts)
+                    foreach (var mpItem in this._dicMainPosts)
                     {
                         if (item.Content.StartsWith(mpItem.Key))
                         {
@@ -571,7 +571,7 @@ namespace PravCalendar
                     }
                 }
 
-                foreach (var mpItem in this._lstMainPosts)
+                foreach (var mpItem in this._dicMainPosts)
                 {
                     if (item.Content.StartsWith(mpItem.Key))
                     {
@@ -693,7 +693,7 @@ namespace PravCalendar
             this._monthBookmark = this.ctlCalendar.DisplayDate.Month;
 
             this._dicCurrentMonthData = AppHelper.GetDaysInfo(this.ctlCalendar.DisplayDate.Year, this.ctlCalendar.DisplayDate.Month);
-            this._lstMainPosts = AppHelper.GetMainPosts();
+            this._dicMainPosts = AppHelper.GetMainPosts();
             this._dtDimMemoryDay = AppHelper.GetDimitryMemoryDay(this.ctlCalendar.DisplayDate.Year);
 
             // Note markers: null when the month has no notes, which clears those of a note removed.

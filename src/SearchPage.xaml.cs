@@ -14,7 +14,7 @@ namespace PravCalendar
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SearchPage : ContentPage
 	{
-	    private int _dtYear;
+	    private int _year;
 
         /// <summary>
         /// First year in the picker list; OnAppearing derives the selected index as current year
@@ -51,7 +51,7 @@ namespace PravCalendar
 
             var items = new List<string>();
 
-            _dtYear = DateTime.Now.Year;
+            _year = DateTime.Now.Year;
             for (var i = yearFrom; i <= yearTo; i++)
             {
                 items.Add(i.ToString());
@@ -60,7 +60,7 @@ namespace PravCalendar
             YearPicker.ItemsSource = items;
             // Runs on every appearance, so any year picked earlier is reset to the current year. A
             // current year outside 2015..2030 gives an index outside the list.
-            YearPicker.SelectedIndex = (_dtYear - _startYear);
+            YearPicker.SelectedIndex = (_year - _startYear);
 
             base.OnAppearing();
         }
@@ -69,7 +69,7 @@ namespace PravCalendar
         {
             // Picker items are the year strings built in OnAppearing, so the selected item
             // converts straight to the year number.
-            _dtYear = Convert.ToInt32(YearPicker.SelectedItem);
+            _year = Convert.ToInt32(YearPicker.SelectedItem);
         }
 
         private void DoSearch(string[] arrWords)
@@ -87,7 +87,7 @@ namespace PravCalendar
 	        var lstItems = new List<HolidaySearchInfo>();
             HolidaySearchInfo objHoliday;
 
-            var xDoc = AppHelper.GetHolidayYearData(_dtYear);
+            var xDoc = AppHelper.GetHolidayYearData(_year);
             var xEvents = xDoc.Descendants("event");
 
 	        foreach (var xEvent in xEvents)
@@ -149,7 +149,7 @@ namespace PravCalendar
                     // The event's month and day are combined with the selected year, so tapping a
                     // result opens that day of the searched year.
                     objHoliday.Date = new DateTime(
-                        _dtYear,
+                        _year,
                         Convert.ToInt32(xEvent.Attribute("m").Value),
                         Convert.ToInt32(xEvent.Attribute("d").Value));
 

@@ -26,11 +26,11 @@ namespace PravCalendar
                 sGroup.IsVisible = false;
             }
 
-            lbl1.TextColor = _objTheme.TextColor;
-            lbl2.TextColor = _objTheme.TextColor;
-            lbl3.TextColor = _objTheme.TextColor;
-            lbl4.TextColor = _objTheme.TextColor;
-            lbl5.TextColor = _objTheme.TextColor;
+            lblWidgetInfo.TextColor = _objTheme.TextColor;
+            lblWidgetUpdate.TextColor = _objTheme.TextColor;
+            lblNotify.TextColor = _objTheme.TextColor;
+            lblClearCache.TextColor = _objTheme.TextColor;
+            lblTheme.TextColor = _objTheme.TextColor;
             
             // Subscribed before FillSettings, so setting IsToggled there fires the handler and
             // rewrites the stored value.
@@ -128,11 +128,11 @@ namespace PravCalendar
                 _objTheme = AppHelper.GetThemeInfo();
                 grdPage.BackgroundColor = _objTheme.MainBackgroundColor;
 
-                lbl1.TextColor = _objTheme.TextColor;
-                lbl2.TextColor = _objTheme.TextColor;
-                lbl3.TextColor = _objTheme.TextColor;
-                lbl4.TextColor = _objTheme.TextColor;
-                lbl5.TextColor = _objTheme.TextColor;
+                lblWidgetInfo.TextColor = _objTheme.TextColor;
+                lblWidgetUpdate.TextColor = _objTheme.TextColor;
+                lblNotify.TextColor = _objTheme.TextColor;
+                lblClearCache.TextColor = _objTheme.TextColor;
+                lblTheme.TextColor = _objTheme.TextColor;
 
                 // Flag stays set after this page closes, so other code can notice the theme
                 // change.

@@ -411,14 +411,14 @@ namespace PravCalendar
                 // The size is saved first and then applied to labels and spans already shown, so
                 // the text doesn't have to be rebuilt. The chosen size also depends on the
                 // Slavonic flag.
-                int fonttheme = AppHelper.GetFontSize(CrossSettings.Current.GetValueOrDefault("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Medium), _isCS);
+                int fontSize = AppHelper.GetFontSize(CrossSettings.Current.GetValueOrDefault("TextFontSizeTheme", (int)GlobalConstants.TextFontSettings.Medium), _isCS);
 
                 foreach (View v in ctlPanel.Children)
                 {
                     if (v is LineSpacingLabel)
                     {
                         LineSpacingLabel txt = (LineSpacingLabel)v;
-                        txt.FontSize = fonttheme;
+                        txt.FontSize = fontSize;
 
                         if (txt.FormattedText != null)
                         {
@@ -427,7 +427,7 @@ namespace PravCalendar
                             // Brightness_Tapped.
                             foreach (Span span in txt.FormattedText.Spans)
                             {
-                                span.FontSize = fonttheme;
+                                span.FontSize = fontSize;
                             }
                         }
 
