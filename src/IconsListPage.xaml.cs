@@ -63,7 +63,7 @@ namespace PravCalendar
                     ctlIconsList.ItemsSource = lstIcons.Where(icon => icon.Title.ToLower().Contains(filter));
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

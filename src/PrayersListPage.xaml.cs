@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PravCalendar.Helpers;
 
 namespace PravCalendar
 {

@@ -1,5 +1,3 @@
-#pragma warning disable CS0108, CS0114
-
 using PravCalendar.Helpers;
 
 using System.Collections.Generic;
